@@ -4,7 +4,7 @@ set -e
 cd "$(dirname "$0")"
 export GAME_SERVER_PORT="${GAME_SERVER_PORT:-7780}"
 export GAME_SERVER_URL="${GAME_SERVER_URL:-http://127.0.0.1:$GAME_SERVER_PORT/}"
-dotnet build Game.sln -v q -nologo >/dev/null
+dotnet build Game.slnx -v q -nologo >/dev/null
 dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll --port "$GAME_SERVER_PORT" &
 SERVER=$!
 trap 'kill $SERVER 2>/dev/null' EXIT

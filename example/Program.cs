@@ -14,7 +14,8 @@ using Object = UnityEngine.Object;
 var uiRoot = new GameObject("UI Root");
 new GameObject("Canvas").transform.SetParent(uiRoot.transform, false);
 new GameObject("PopupCanvas").transform.SetParent(uiRoot.transform, false);
-new GameObject("ApplicationMain").AddComponent(Type.GetType("ApplicationMain, Game", true));
+// ApplicationMain may sit in a namespace: look it up by its simple name once Game is loaded.
+new GameObject("ApplicationMain").AddComponent(Type.GetType("ApplicationMain, Game") ?? Host.FindType("ApplicationMain", typeof(MonoBehaviour)));
 Console.WriteLine($"started ({FrameLoop.RunUntilIdle()} frames)");
 
 string line;
@@ -173,7 +174,7 @@ static class Host
         return t.gameObject;
     }
 
-    static Type FindType(string name, Type baseType) =>
+    public static Type FindType(string name, Type baseType) =>
         AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } })
             .FirstOrDefault(t => t.Name == name && (baseType == null || baseType.IsAssignableFrom(t)));
 

@@ -49,7 +49,14 @@ static class Prefab
 {
     static readonly Dictionary<Type, FieldInfo[]> s_fields = new Dictionary<Type, FieldInfo[]>();
     static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
+    static bool s_quiet;
     const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+    // Mistakes in a prefab file are told once, when its asset is built.
+    static void Warn(string message)
+    {
+        if (!s_quiet) Debug.LogWarning(message);
+    }
 
     internal static bool IsArt(Type t) => t == typeof(Sprite) || t == typeof(Material) || t == typeof(Font) || t == typeof(AudioClip);
 
@@ -64,7 +71,7 @@ static class Prefab
         if (s_fields.TryGetValue(type, out var r)) return r;
         var l = new List<FieldInfo>();
         for (var t = type; t != null && t != typeof(Component); t = t.BaseType)
-            l.AddRange(t.GetFields(Declared).Where(f => !f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField)))));
+            l.AddRange(t.GetFields(Declared).Where(f => !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField)))));
         return s_fields[type] = l.ToArray();
     }
 
@@ -143,7 +150,7 @@ static class Prefab
         foreach (var n in j["components"] ?? new JArray())
         {
             var t = FindType((string)n);
-            if (t == null) Debug.LogWarning($"prefab {path}: no component {n}");
+            if (t == null) Warn($"prefab {path}: no component {n}");
             else g.Add(t, 0, false);
         }
         nodes.Add((g, j));
@@ -158,10 +165,10 @@ static class Prefab
             var f = Array.Find(Fields(c.GetType()), x => x.Name == name);
             if (f == null) continue;
             try { f.SetValue(c, Convert(v, f.FieldType, name, g, root)); }
-            catch (Exception e) { Debug.LogWarning($"prefab {path}: field {name}: {e.Message}"); }
+            catch (Exception e) { Warn($"prefab {path}: field {name}: {e.Message}"); }
             return;
         }
-        Debug.LogWarning($"prefab {path}: no field {name} on {g.name}");
+        Warn($"prefab {path}: no field {name} on {g.name}");
     }
 
     static object Convert(JToken v, Type t, string name, GameObject g, GameObject root)
@@ -182,7 +189,7 @@ static class Prefab
             if (IsArt(t) && !s.StartsWith('#')) return Resources.Load(t, s);
             var src = !s.StartsWith('#') ? Resources.Load<GameObject>(s) : s.Length == 1 ? root : root.rt.Find(s.Substring(1))?.go;
             if (src == null) throw new ArgumentException("nothing at " + s);
-            return t == typeof(GameObject) ? src : src.GetComponent(t);
+            return t == typeof(GameObject) ? src : src.GetComponent(t) ?? throw new ArgumentException($"no {t.Name} at {s}");
         }
         return v.Type == JTokenType.Null ? null : v.ToObject(t);
     }
@@ -190,7 +197,10 @@ static class Prefab
     internal static GameObject Instantiate(GameObject original, Transform parent)
     {
         if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
-        var copy = (original.prefab != null ? Build(original.prefab, null) : null) ?? Clone(original);
+        s_quiet = true;
+        GameObject copy;
+        try { copy = (original.prefab != null ? Build(original.prefab, null) : null) ?? Clone(original); }
+        finally { s_quiet = false; }
         copy.name = original.name + "(Clone)";
         if (parent == null || !parent.go.asset) Live(copy);
         copy.rt.SetParent(parent);
