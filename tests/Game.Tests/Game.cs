@@ -52,6 +52,14 @@ namespace Game.Tests
 
         protected static void Run() { FrameLoop.RunUntilIdle(); }
 
+        /// <summary>The phone's back button, pressed for one frame.</summary>
+        protected static void Back()
+        {
+            Input.PressKey(KeyCode.Escape);
+            FrameLoop.Step();
+            Run();
+        }
+
         protected static T Find<T>() where T : Component { return UnityEngine.Object.FindObjectOfType<T>(); }
 
         protected static UIManager UI { get { return UIManager.Instance; } }
