@@ -21,6 +21,7 @@ namespace Game.Tests
         protected GameTest()
         {
             FrameLoop.Reset();
+            UILogin.IsDefaultLoginButtonEnabled = false;
             PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N") + ".json");
             Server = GameServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "server-state.json"));
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
