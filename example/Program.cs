@@ -103,7 +103,8 @@ static class Host
         foreach (var m in t.GetMethods(Members).Where(x => x.Name == method && (o != null || x.IsStatic)).OrderBy(x => x.GetParameters().Length != args.Length))
         {
             var ps = m.GetParameters();
-            if (args.Length > ps.Length || args.Length < ps.Count(x => !x.IsOptional)) continue;
+            // A missing callback (delegate) argument is passed as null, as a button without a listener would.
+            if (args.Length > ps.Length || args.Length < ps.Count(x => !x.IsOptional && !typeof(Delegate).IsAssignableFrom(x.ParameterType))) continue;
             object[] values;
             try { values = ps.Select((x, i) => i < args.Length ? Convert(args[i], x.ParameterType) : x.HasDefaultValue ? x.DefaultValue : null).ToArray(); }
             catch (Exception) { continue; }

@@ -111,17 +111,17 @@ namespace DCCore.Logic
     {
         private const string WeekDungeonDeckTimeStampKey = "WeekDungeonDeckTimeStamp";
 
-        private Dictionary<int, List<ulong>> m_decks;
+        public Dictionary<int, List<ulong>> Decks { get; private set; }
 
         public UserMonsterCardBag(Dictionary<int, List<ulong>> decks)
         {
-            m_decks = decks ?? new Dictionary<int, List<ulong>>();
+            Decks = decks ?? new Dictionary<int, List<ulong>>();
         }
 
         public List<ulong> GetDeck(int deckNumber)
         {
             List<ulong> deck;
-            return m_decks.TryGetValue(deckNumber, out deck) ? deck : null;
+            return Decks.TryGetValue(deckNumber, out deck) ? deck : null;
         }
 
         /// <summary>True when the deck holds no card.</summary>
@@ -134,7 +134,7 @@ namespace DCCore.Logic
         /// <summary>Replaces a deck; the week dungeon deck's change time is saved on the device.</summary>
         public void UpdateDeck(int deckNumber, List<ulong> cardIds)
         {
-            m_decks[deckNumber] = new List<ulong>(cardIds);
+            Decks[deckNumber] = new List<ulong>(cardIds);
             if (deckNumber == (int)DecK.kWeekDungeon)
                 UnityEngine.PlayerPrefs.SetString(WeekDungeonDeckTimeStampKey, DateTime.UtcNow.Ticks.ToString());
         }
