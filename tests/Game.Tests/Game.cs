@@ -17,9 +17,12 @@ namespace Game.Tests
     public abstract class GameTest : IDisposable
     {
         protected GameServer.Server Server;
+        protected StringWriter Output = new StringWriter();
+        private TextWriter m_console = Console.Out;
 
         protected GameTest()
         {
+            Console.SetOut(TextWriter.Synchronized(Output));
             FrameLoop.Reset();
             UILogin.IsDefaultLoginButtonEnabled = false;
             PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N") + ".json");
@@ -32,6 +35,7 @@ namespace Game.Tests
             FrameLoop.Reset();
             Server.Stop();
             File.Delete(PlayerPrefs.FilePath);
+            Console.SetOut(m_console);
         }
 
         /// <summary>Creates the start scene and runs until the login view waits.</summary>
@@ -42,6 +46,13 @@ namespace Game.Tests
             new GameObject("PopupCanvas").transform.SetParent(root.transform);
             new GameObject("ApplicationMain").AddComponent<ApplicationMain>();
             Run();
+        }
+
+        /// <summary>Ends the game and starts it again on the same PlayerPrefs and server.</summary>
+        protected void Restart()
+        {
+            FrameLoop.Reset();
+            Start();
         }
 
         /// <summary>Starts with the saved login of a server account and runs the login chain to the lobby.</summary>
