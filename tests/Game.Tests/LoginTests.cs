@@ -76,6 +76,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AJoinThatFailsOtherwiseIsSentAgainUntilItGoesThrough()
+        {
+            Start();
+            int port = Server.Port;
+            Server.Stop();
+            PlatformManager.Instance.JoinGuest("patient");
+            for (int frame = 0; frame < 40; frame++)
+            {
+                FrameLoop.Step();
+                System.Threading.Thread.Sleep(5);
+            }
+            Assert.True(Output.ToString().Split("JoinRequest failed").Length > 2);
+
+            Server = GameServer.Server.Start(port, System.IO.Path.Combine(System.AppContext.BaseDirectory, "server-state.json"));
+            Run();
+            Assert.Equal("patient", UserManager.Instance.Nickname);
+        }
+
+        [Fact]
         public void ACountryErrorQuitsWhenItsAlertCloses()
         {
             StartAs("guest-blocked");
