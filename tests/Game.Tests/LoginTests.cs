@@ -34,6 +34,8 @@ namespace Game.Tests
             Assert.True(UILogin.IsDefaultLoginButtonEnabled);
             Find<UILogin>().OnClickDefaultLoginButton();
             var terms = Find<TermsView>();
+            terms.OnClickInfoView();
+            terms.OnClickTermView();
             terms.OnClickInfoCheck();
             terms.OnClickOK();
             Assert.Null(Find<InputField>());
@@ -48,6 +50,20 @@ namespace Game.Tests
             Assert.Equal("rookie", UserManager.Instance.Nickname);
             Assert.True(PlatformManager.Instance.IsAutoLogin());
             Assert.False(UIIndicator.IsDisplayed);
+            foreach (string line in new[] { "[LiveOps] popup info", "[LiveOps] popup term", "[Analytics] Funnel/Initiate/FunnelInitiateAgreementProvision", "[Adbrix] retention Join" })
+                Assert.Contains(line, Output.ToString());
+        }
+
+        [Fact]
+        public void CancellingTheTermsWipesThePlayerPrefsAndQuits()
+        {
+            PlayerPrefs.SetInt("setting_graphiclevel", 2);
+            Start();
+            Find<UILogin>().OnClickDefaultLoginButton();
+            Find<TermsView>().OnClickCancle();
+
+            Assert.False(PlayerPrefs.HasKey("setting_graphiclevel"));
+            Assert.True(Application.isQuitting);
         }
 
         [Theory]

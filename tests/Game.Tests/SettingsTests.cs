@@ -118,6 +118,11 @@ namespace Game.Tests
             popup.OnClickTermsButton();
             popup.OnClickPrivacyPolicyButton();
             popup.OnClickNoticeButton();
+            popup.OnClickCafeButton();
+            popup.OnClickGoogleGameCenter();
+            Run();
+            popup.OnClickUnregisterButton();
+            Assert.Equal(S("message_Thisfunctionnotavailable"), Text(UIDescriptionText.Instance, "m_textMessage"));
             popup.OnClickContactUsButton((int)UISettingsPopup.ContactType.Purchase);
             popup.OnClickContactUsButton((int)UISettingsPopup.ContactType.Error);
             popup.OnClickContactUsButton((int)UISettingsPopup.ContactType.Count);
@@ -127,6 +132,8 @@ namespace Game.Tests
             Assert.Contains("[LiveOps] popup info", output);
             Assert.Contains("[LiveOps] popup notice_cafe", output);
             Assert.Contains("[OpenURL] https://forms.example/contact", output);
+            Assert.Contains("[OpenURL] https://community.example/?ref=ingame", output);
+            Assert.Contains("[PlayGames] achievements", output);
             string body = string.Format(S("message_contactus_mailmessage"), "hero", "Guest", "HERO1001", "1.0.0", SystemInfo.operatingSystem, SystemInfo.deviceModel);
             Assert.Contains("[OpenURL] mailto:support@contact.example?subject=" + WWW.EscapeURL("[" + S("button_contactus_error") + "]").Replace("+", "%20") + "&body=" + WWW.EscapeURL(body).Replace("+", "%20"), output);
             Assert.Contains("subject=" + WWW.EscapeURL("[" + S("button_contactus_etc") + "]").Replace("+", "%20") + "&", output);

@@ -25,6 +25,14 @@ namespace Game.Tests
             Assert.Same(tower, UI.GetCurrentUI());
             Assert.True(tower.IsActive());
             Assert.False(guild.IsActive());
+
+            UI.Open(UIType.kGuild);
+            bool cleared = false;
+            UI.ClearHistories(() => cleared = true);
+            Run();
+            Assert.True(cleared);
+            Assert.Equal(UIType.kLogin, UI.GetCurrentUI().GetUIType());
+            Assert.False(tower.IsActive() || guild.IsActive());
         }
 
         [Fact]
