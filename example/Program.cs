@@ -51,8 +51,9 @@ static class Host
         ["inspect"] = "inspect <Target> <member>", ["frames"] = "frames <n>",
     };
 
+    // Words; "…" or '…' keeps spaces (single quotes can hold JSON).
     public static string[] Split(string line) =>
-        Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToArray();
+        Regex.Matches(line, "\"([^\"]*)\"|'([^']*)'|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value).ToArray();
 
     public static string Run(string command, string[] a)
     {
@@ -79,16 +80,13 @@ static class Host
                 FrameLoop.Step();
                 return "pressed " + a[0];
             case "inspect":
-                var (o, t) = Resolve(a[0], a[1]);
-                var f = t.GetField(a[1], Members);
-                var p = f == null ? t.GetProperty(a[1], Members) ?? throw new MissingMemberException(t.Name, a[1]) : null;
-                var v = f != null ? f.GetValue(o) : p.GetValue(o);
+                var v = Value(a[0], a[1]);
                 if (v is IDictionary d)
                     foreach (DictionaryEntry e in d) Console.WriteLine($"  {Format(e.Key)}: {Format(e.Value)}");
                 else if (v is IEnumerable list && !(v is string))
                     foreach (var x in list) Console.WriteLine("  " + Format(x));
                 else Console.WriteLine("  " + Format(v));
-                return $"inspected {t.Name}.{a[1]}";
+                return $"inspected {a[0]}.{a[1]}";
             default:
                 int frames = int.Parse(a[0]);
                 for (int i = 0; i < frames; i++) FrameLoop.Step();
@@ -179,8 +177,24 @@ static class Host
         AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } })
             .FirstOrDefault(t => t.Name == name && (baseType == null || baseType.IsAssignableFrom(t)));
 
+    // A public field or property of the target (members chained with '.').
+    static object Value(string target, string members)
+    {
+        var (o, t) = Resolve(target, members.Split('.')[0]);
+        foreach (var name in members.Split('.'))
+        {
+            var f = t.GetField(name, Members);
+            var p = f == null ? t.GetProperty(name, Members) ?? throw new MissingMemberException(t.Name, name) : null;
+            o = f != null ? f.GetValue(o) : p.GetValue(o);
+            t = o?.GetType();
+        }
+        return o;
+    }
+
+    // An argument "@Target.member…" passes that value, as an inspector reference would.
     static object Convert(string s, Type t)
     {
+        if (s.StartsWith("@")) return Value(s.Substring(1).Split('.')[0], s.Substring(s.IndexOf('.') + 1));
         t = Nullable.GetUnderlyingType(t) ?? t;
         if (t == typeof(string) || t == typeof(object)) return s;
         if (t.IsEnum) return Enum.Parse(t, s, true);
