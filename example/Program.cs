@@ -120,7 +120,7 @@ static class Host
             var c = FrameLoop.Roots.SelectMany(r => r.transform.GetComponentsInChildren<Component>(false)).FirstOrDefault(x => x.GetType().Name == target);
             if (c != null) return (c, c.GetType());
         }
-        var g = GameObject.Find(target);
+        var g = Nth(target) ?? GameObject.Find(target);
         if (g != null)
         {
             var o = Comps(g).Cast<object>().Append(g).FirstOrDefault(x => x.GetType().GetMember(member, Members).Length > 0)
@@ -151,6 +151,16 @@ static class Host
     }
 
     static IEnumerable<Component> Comps(GameObject g) => g.transform.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == g);
+
+    // "a/b/name[2]": the third active child named name under a/b (cells share their names).
+    static GameObject Nth(string path)
+    {
+        var m = Regex.Match(path, @"^(.*)/([^/]+)\[(\d+)\]$");
+        var parent = m.Success ? GameObject.Find(m.Groups[1].Value) : null;
+        if (parent == null) return null;
+        return Enumerable.Range(0, parent.transform.childCount).Select(i => parent.transform.GetChild(i).gameObject)
+            .Where(x => x.activeSelf && x.name == m.Groups[2].Value).ElementAtOrDefault(int.Parse(m.Groups[3].Value));
+    }
 
     static GameObject Find(string path) => GameObject.Find(path) ?? throw new ArgumentException("no active object " + path);
 
