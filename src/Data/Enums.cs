@@ -1,5 +1,3 @@
-using System;
-
 namespace DCCore.Logic
 {
     public enum UIType

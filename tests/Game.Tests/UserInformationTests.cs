@@ -68,7 +68,7 @@ namespace Game.Tests
             view.SetVipData(0);
             Assert.False(view.transform.FindChild("m_beforeButtonObject").gameObject.activeSelf);
             Assert.True(view.transform.FindChild("m_nextButtonObject").gameObject.activeSelf);
-            Assert.Equal(0, view.transform.GetComponentsInChildren<UIBenefit>(false).Length);
+            Assert.Empty(view.transform.GetComponentsInChildren<UIBenefit>(false));
 
             view.OnClickNextVipLevelButton();
             UIBenefit[] benefits = view.transform.GetComponentsInChildren<UIBenefit>(false);
