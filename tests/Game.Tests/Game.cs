@@ -72,6 +72,12 @@ namespace Game.Tests
             Run();
         }
 
+        /// <summary>Instantiates a prefab under a parent, as the host's load command does.</summary>
+        protected static T Load<T>(string prefab, string parent = "UI Root/PopupCanvas") where T : Component
+        {
+            return UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab), GameObject.Find(parent).transform).GetComponent<T>();
+        }
+
         protected static T Find<T>() where T : Component { return UnityEngine.Object.FindObjectOfType<T>(); }
 
         protected static UIManager UI { get { return UIManager.Instance; } }

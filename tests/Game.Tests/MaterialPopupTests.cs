@@ -9,8 +9,8 @@ namespace Game.Tests
     {
         private static UIMaterialItemRewardCell[] Draw(int itemId)
         {
-            GameObject popup = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Popup/UIMaterialItemPopup"), GameObject.Find("UI Root/PopupCanvas").transform);
-            popup.GetComponent<UIMaterialItemPopup>().DrawPopup(itemId);
+            UIMaterialItemPopup popup = Load<UIMaterialItemPopup>("Prefabs/Popup/UIMaterialItemPopup");
+            popup.DrawPopup(itemId);
             Run();
             return popup.transform.GetComponentsInChildren<UIMaterialItemRewardCell>(false);
         }

@@ -10,10 +10,10 @@ namespace Game.Tests
     {
         private static UISettingsPopup Popup()
         {
-            GameObject popup = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Popup/UISettingsPopup"), GameObject.Find("UI Root/PopupCanvas").transform);
-            popup.GetComponent<UISettingsPopup>().DrawPopup();
+            UISettingsPopup popup = Load<UISettingsPopup>("Prefabs/Popup/UISettingsPopup");
+            popup.DrawPopup();
             Run();
-            return popup.GetComponent<UISettingsPopup>();
+            return popup;
         }
 
         private static string S(string key) { return LogicDataManager.Instance.StringBagStorage.GetString(key); }

@@ -9,11 +9,6 @@ namespace Game.Tests
 {
     public class UserInformationTests : GameTest
     {
-        private static T View<T>(string prefab) where T : Component
-        {
-            return Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/" + prefab), GameObject.Find("UI Root/Canvas").transform).GetComponent<T>();
-        }
-
         private static UISpinboardCell[] Cells(Component view) { return view.transform.GetComponentsInChildren<UISpinboardCell>(true); }
 
         private static Dictionary<int, SpinboardData> Spinboards { get { return LogicDataManager.Instance.SpinboardDataStorage.SpinboardDataDict; } }
@@ -22,7 +17,7 @@ namespace Game.Tests
         public void EachSpinboardGetsACellWhoseButtonsCraftLevelUpAndEquip()
         {
             StartAs("guest-hero");
-            var view = View<UIUserInformationSpinboardView>("UIUserInformationSpinboardView");
+            var view = Load<UIUserInformationSpinboardView>("Prefabs/UI/UIUserInformationSpinboardView", "UI Root/Canvas");
             view.SetSpinboardCells(Spinboards);
             UISpinboardCell[] cells = Cells(view);
             Assert.Equal(new[] { "equipped", "not equipped", "-" }, cells.Select((cell) => Text(cell, "m_textEquipped")));
@@ -44,7 +39,7 @@ namespace Game.Tests
         public void TheCellPoolOnlyGrowsAndHidesTheCellsLeftOver()
         {
             StartAs("guest-hero");
-            var view = View<UIUserInformationSpinboardView>("UIUserInformationSpinboardView");
+            var view = Load<UIUserInformationSpinboardView>("Prefabs/UI/UIUserInformationSpinboardView", "UI Root/Canvas");
             view.SetSpinboardCells(Spinboards);
             view.SetSpinboardCells(Spinboards.Take(1).ToDictionary((pair) => pair.Key, (pair) => pair.Value));
 
@@ -59,7 +54,7 @@ namespace Game.Tests
         public void TheVipViewShowsTheProgressAndStepsThroughTheLevelsWithTheirBenefits()
         {
             StartAs("guest-hero");
-            var view = View<UIUserInformationVipView>("UIUserInformationVipView");
+            var view = Load<UIUserInformationVipView>("Prefabs/UI/UIUserInformationVipView", "UI Root/Canvas");
             view.SetUserVipLevel(1, 150);
             Assert.Equal("1", Text(view, "m_textVipLevel"));
             Assert.Equal("150/300", Text(view, "m_textVipRequirePointCount"));

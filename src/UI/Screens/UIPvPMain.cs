@@ -13,8 +13,7 @@ namespace DCCore.Logic
         {
             base.Display(uiScreenType);
             PvPInfo info = UserManager.Instance.PVPInfo;
-            var rankers = RankingManager.Instance.GetRankers("pvp");
-            RankerInfo mine = rankers == null ? null : rankers.Find((x) => x.uid == UserManager.Instance.UserProperty.uid);
+            RankerInfo mine = RankingManager.Instance.GetRankers("pvp").Find((x) => x.uid == UserManager.Instance.UserProperty.uid);
             m_textRecord.text = info == null ? "-" : string.Format("{0} pt, {1} W {2} L", info.point, info.win, info.lose);
             m_textRank.text = mine == null ? "-" : mine.rank.ToString();
         }

@@ -29,7 +29,7 @@ namespace DCCore.Logic
         /// <summary>One ranker a line: rank, nickname, score.</summary>
         public static string RankersText(List<RankerInfo> rankers)
         {
-            return rankers == null ? string.Empty : string.Join("\n", rankers.Select((x) => string.Format("{0}. {1} {2}", x.rank, x.nickname, x.score)));
+            return string.Join("\n", rankers.Select((x) => string.Format("{0}. {1} {2}", x.rank, x.nickname, x.score)));
         }
     }
 }
