@@ -3,7 +3,7 @@ using UnityEngine;
 namespace DCCore.Logic
 {
     /// <summary>
-    /// The start: the component the engine runs first. It loads the data, applies the saved settings, initializes
+    /// The start: the component the engine runs first. It loads the data, applies the saved language's font and settings, initializes
     /// UIManager and the login scene, and shows the login view.
     /// </summary>
     public class ApplicationMain : MonoBehaviour
@@ -12,7 +12,8 @@ namespace DCCore.Logic
 
         private void Start()
         {
-            _ = TMonoSingleton<LogicDataManager>.Instance;
+            FontChanger.ChangeFontFile(TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.CurrentSupportedLanguage);
+            TMonoSingleton<UIDescriptionText>.Instance.ResetFontFiles();
             UISettingsPopup.InitailizeDefaultValue();
             _ = TMonoSingleton<AssetBundleDownLoader>.Instance;
             UIManager uiManager = TMonoSingleton<UIManager>.Instance;

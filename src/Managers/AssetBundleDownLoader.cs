@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace DCCore.Logic
@@ -12,6 +13,7 @@ namespace DCCore.Logic
     public class AssetBundleDownLoader : TMonoSingleton<AssetBundleDownLoader>
     {
         private const string BundleVersionKey = "bundle_version";
+        private const string FontBundlePrefix = "font_";
 
         public string FontAssetVariant { get; private set; }
 
@@ -50,26 +52,37 @@ namespace DCCore.Logic
                 yield return null;
 
             AssetBundleManifest manifest = m_manifest;
-            if (manifest == null || manifest.version <= PlayerPrefs.GetInt(BundleVersionKey, 0))
+            if (manifest == null)
                 yield break;
 
+            // A newer manifest brings the common bundles and the font bundle of the current variant; otherwise only
+            // that font bundle is fetched, silently, if this device has not fetched it at this version yet.
+            bool isNewVersion = manifest.version > PlayerPrefs.GetInt(BundleVersionKey, 0);
+            List<AssetBundleInfo> bundles = manifest.bundles.FindAll((bundle) => bundle.name == FontAssetVariant
+                ? PlayerPrefs.GetInt(BundleVersionKey + "_" + bundle.name, 0) < manifest.version
+                : isNewVersion && false == bundle.name.StartsWith(FontBundlePrefix));
+
             long totalSize = 0;
-            manifest.bundles.ForEach((bundle) => totalSize += bundle.size);
+            bundles.ForEach((bundle) => totalSize += bundle.size);
             long currentSize = 0;
-            for (int i = 0; i < manifest.bundles.Count; i++)
+            for (int i = 0; i < bundles.Count; i++)
             {
                 AssetBundleInfo bundle = null;
                 received = false;
-                UserManager.Request<AssetBundleRequest, AssetBundleInfo>(new AssetBundleRequest { name = manifest.bundles[i].name }, (result) => bundle = result, (error) => received = true);
+                UserManager.Request<AssetBundleRequest, AssetBundleInfo>(new AssetBundleRequest { name = bundles[i].name }, (result) => bundle = result, (error) => received = true);
                 while (false == received)
                     yield return null;
                 if (bundle == null)
                     yield break;
 
+                if (bundle.name == FontAssetVariant)
+                    PlayerPrefs.SetInt(BundleVersionKey + "_" + bundle.name, manifest.version);
                 currentSize += bundle.size;
-                progress(new AssetBundleDownLoadProgressInfo { isNewVersion = true, currentProgress = totalSize == 0 ? 1f : (float)currentSize / totalSize, currentSize = currentSize, current = i + 1, total = manifest.bundles.Count });
+                if (isNewVersion)
+                    progress(new AssetBundleDownLoadProgressInfo { isNewVersion = true, currentProgress = totalSize == 0 ? 1f : (float)currentSize / totalSize, currentSize = currentSize, current = i + 1, total = bundles.Count });
             }
-            PlayerPrefs.SetInt(BundleVersionKey, manifest.version);
+            if (isNewVersion)
+                PlayerPrefs.SetInt(BundleVersionKey, manifest.version);
         }
     }
 }

@@ -10,6 +10,7 @@ namespace DCCore.Logic
         [SerializeField] private GameObject m_objectCancelButton;
 
         private bool m_twoButtons;
+        private bool m_closeOnBack = true;
 
         public void SetAlert(string message, bool twoButtons, PopupViewDelegate viewDelegate)
         {
@@ -18,6 +19,11 @@ namespace DCCore.Logic
             m_objectCancelButton.SetActive(twoButtons);
             SetViewDelegate(viewDelegate);
         }
+
+        public void SetCloseOnBack(bool closeOnBack) { m_closeOnBack = closeOnBack; }
+
+        /// <summary>An alert that doesn't close on back still takes the back press, so nothing behind it does.</summary>
+        public override bool OnBackPressed() { return m_closeOnBack ? base.OnBackPressed() : true; }
 
         public void OnClickOkButton() { buttonClickEvent(m_twoButtons ? 1 : 0, true); }
 

@@ -51,7 +51,9 @@ namespace DCCore.Logic
 
         public UIAlertPopup DisplayLoginAlertPopup(string message, bool twoButtons, bool topMost, PopupViewDelegate viewDelegate, object param, bool closeOnBack)
         {
-            return DisplayAlertPopup(message, twoButtons, viewDelegate, param, topMost);
+            UIAlertPopup popup = DisplayAlertPopup(message, twoButtons, viewDelegate, param, topMost);
+            popup.SetCloseOnBack(closeOnBack);
+            return popup;
         }
     }
 }

@@ -147,6 +147,7 @@ static class Prefab
     static GameObject Node(JObject j, Transform parent, List<(GameObject, JObject)> nodes, string path)
     {
         var g = new GameObject((string)j["name"] ?? "GameObject", parent, true) { self = (bool?)j["active"] ?? true };
+        if (j["anchoredPosition"] is JToken position) g.rt.anchoredPosition = position.ToObject<Vector2>();
         foreach (var n in j["components"] ?? new JArray())
         {
             var t = FindType((string)n);

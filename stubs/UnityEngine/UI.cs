@@ -31,7 +31,10 @@ public class InputField : Selectable
 
 public class Slider : Selectable
 {
-    public float value { get; set; }
+    float m_value;
+
+    // Kept between the default minValue and maxValue, 0 and 1.
+    public float value { get => m_value; set => m_value = System.Math.Clamp(value, 0f, 1f); }
 }
 
 public class ScrollRect : UIBehaviour

@@ -114,6 +114,7 @@ namespace Game.Tests
         public void ACountryErrorQuitsWhenItsAlertCloses()
         {
             StartAs("guest-blocked");
+            Back();
             Assert.False(Application.isQuitting);
             Alert().OnClickOkButton();
             Assert.True(Application.isQuitting);
@@ -135,8 +136,10 @@ namespace Game.Tests
         {
             StartAs("guest-nobody");
             Assert.Contains("LOGIN_ERROR_ACCOUNT", Text(Alert(), "m_textMessage"));
-            Alert().OnClickOkButton();
+            Back();
+            Assert.Null(Alert());
             Assert.False(Application.isQuitting);
+            Assert.True(Find<UILogin>().transform.FindChild("m_objectDefaultLoginButton").gameObject.activeSelf);
         }
     }
 }

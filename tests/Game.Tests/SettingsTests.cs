@@ -83,6 +83,7 @@ namespace Game.Tests
             Assert.Equal(level, UISettingsPopup.GraphicLevel);
             Assert.Equal(frameRate, Application.targetFrameRate);
             Assert.Equal(level * 0.5f, Slider(popup, "m_touchSliderGraphic"));
+            Assert.Equal(level * 150f, ((RectTransform)popup.transform.FindChild("m_rectTransformGauge")).sizeDelta.x);
         }
 
         [Fact]
@@ -171,8 +172,9 @@ namespace Game.Tests
         {
             PlayerPrefs.SetInt("bundle_version", bundleVersion);
             StartAs("guest-hero");
+            Assert.Equal("Fonts/font_en", FontChanger.CurrentFont.name);
             UISettingsPopup popup = Popup();
-            popup.OnClickLanguageButton(0);
+            popup.OnClickLanguageButton(2);
             Alert().OnClickOkButton();
             Run();
 
@@ -185,11 +187,13 @@ namespace Game.Tests
                 Assert.Equal("2/2", Text(GameObject.Find("temp").transform.GetChild(0), "m_textCount"));
             }
 
-            Assert.Equal(SupportLanguage.kJapanese, LogicDataManager.Instance.StringBagStorage.CurrentSupportedLanguage);
-            Assert.Equal("Fonts/font_ja", FontChanger.CurrentFont.name);
+            Assert.Equal(SupportLanguage.kChineseCn, LogicDataManager.Instance.StringBagStorage.CurrentSupportedLanguage);
+            Assert.Equal("Fonts/font_zh-cn", FontChanger.CurrentFont.name);
             Assert.Equal(2, PlayerPrefs.GetInt("bundle_version", 0));
+            Assert.Equal(2, PlayerPrefs.GetInt("bundle_version_font_zh-cn", 0));
+            Assert.False(PlayerPrefs.HasKey("bundle_version_font_ja"));
             Assert.Equal(UIType.kLobby, UI.GetCurrentUI().GetUIType());
-            Assert.Equal(newManifest ? 2 : 0, Output.ToString().Split("AssetBundleRequest uid").Length - 1);
+            Assert.Equal(newManifest ? 2 : 1, Output.ToString().Split("AssetBundleRequest uid").Length - 1);
         }
     }
 }

@@ -69,6 +69,9 @@ public class UILogin : UIBase
     private void onLoginError(string error)
     {
         UIIndicator.CloseIndicator();
+        // The saved login failed, so the player signs in again as a new player would.
+        IsDefaultLoginButtonEnabled = true;
+        m_objectDefaultLoginButton.SetActive(true);
         TMonoSingleton<UIManager>.Instance.PopupController.DisplayAlertPopup(string.Format(TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("message_loginfailed"), error), false);
     }
 }
