@@ -3,8 +3,8 @@ using UnityEngine;
 namespace DCCore.Logic
 {
     /// <summary>
-    /// The start: the component the engine runs first. It loads the data, applies the saved language's font and settings, initializes
-    /// UIManager and the login scene, and shows the login view.
+    /// The start: the component the engine runs first. It loads the data, applies the saved language's font and the
+    /// saved settings, initializes UIManager and the login scene, and shows the login view.
     /// </summary>
     public class ApplicationMain : MonoBehaviour
     {
