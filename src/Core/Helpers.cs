@@ -73,9 +73,11 @@ namespace DCCore.Logic
 
     public static class SupportLanguageExtensions
     {
+        public const string FontVariantPrefix = "font_";
+
         public static string GetSupportLanguageVariant(this SupportLanguage language)
         {
-            return "font_" + TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetLanguageCode(language);
+            return FontVariantPrefix + TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetLanguageCode(language);
         }
     }
 }

@@ -13,7 +13,6 @@ namespace DCCore.Logic
     public class AssetBundleDownLoader : TMonoSingleton<AssetBundleDownLoader>
     {
         private const string BundleVersionKey = "bundle_version";
-        private const string FontBundlePrefix = "font_";
 
         public string FontAssetVariant { get; private set; }
 
@@ -58,9 +57,10 @@ namespace DCCore.Logic
             // A newer manifest brings the common bundles and the font bundle of the current variant; otherwise only
             // that font bundle is fetched, silently, if this device has not fetched it at this version yet.
             bool isNewVersion = manifest.version > PlayerPrefs.GetInt(BundleVersionKey, 0);
+            string fontVersionKey = BundleVersionKey + "_" + FontAssetVariant;
             List<AssetBundleInfo> bundles = manifest.bundles.FindAll((bundle) => bundle.name == FontAssetVariant
-                ? PlayerPrefs.GetInt(BundleVersionKey + "_" + bundle.name, 0) < manifest.version
-                : isNewVersion && false == bundle.name.StartsWith(FontBundlePrefix));
+                ? PlayerPrefs.GetInt(fontVersionKey, 0) < manifest.version
+                : isNewVersion && false == bundle.name.StartsWith(SupportLanguageExtensions.FontVariantPrefix));
 
             long totalSize = 0;
             bundles.ForEach((bundle) => totalSize += bundle.size);
@@ -76,7 +76,7 @@ namespace DCCore.Logic
                     yield break;
 
                 if (bundle.name == FontAssetVariant)
-                    PlayerPrefs.SetInt(BundleVersionKey + "_" + bundle.name, manifest.version);
+                    PlayerPrefs.SetInt(fontVersionKey, manifest.version);
                 currentSize += bundle.size;
                 if (isNewVersion)
                     progress(new AssetBundleDownLoadProgressInfo { isNewVersion = true, currentProgress = totalSize == 0 ? 1f : (float)currentSize / totalSize, currentSize = currentSize, current = i + 1, total = bundles.Count });
