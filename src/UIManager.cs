@@ -538,9 +538,8 @@ public class UIManager : TMonoSingleton<UIManager>
             // history correct only while screens close in the reverse of their opening order.
             removeHistoryAt(m_currentOpenedUIHistories.Count - 1);
 
-            // This runs after the pop. If the last entry was just removed, Count - 1 is -1 and
-            // autoDisplayOpenedBeforeUI indexes out of range.
-            if (m_isClearing == false)
+            // This runs after the pop, and only while an entry is left to re-display.
+            if (m_isClearing == false && m_currentOpenedUIHistories.Count > 0)
                 autoDisplayOpenedBeforeUI(m_currentOpenedUIHistories.Count - 1);
         }
     }
@@ -555,10 +554,9 @@ public class UIManager : TMonoSingleton<UIManager>
         UIHistoryData historyData = m_currentOpenedUIHistories[index];
 
         // A screen opened with overBeforeUI was drawn over the one beneath it, so the one beneath
-        // is re-displayed first, recursively. Recursion stops at index 1, so entry 0 is never
-        // re-displayed this way. Example: with history [A, B, C(over), D(over)], closing D
-        // re-displays B and then C.
-        if (historyData.overBeforeUI && index > 1)
+        // is re-displayed first, recursively, down to entry 0. Example: with history
+        // [A, B, C(over), D(over)], closing D re-displays B and then C.
+        if (historyData.overBeforeUI && index > 0)
         {
             autoDisplayOpenedBeforeUI(index - 1);
         }
@@ -801,7 +799,7 @@ public class UIManager : TMonoSingleton<UIManager>
         }
 
         // Waits for both server replies and for the week-deck check. If a request callback never
-        // fires, or unequiprequst fails, this loop never ends and the indicator stays shown.
+        // fires, this loop never ends and the indicator stays shown.
         while (!battleFieldRaidInfoReceived || !battleWeekInfoReceived || isResetWeek == false)
         {
             yield return null;
@@ -887,6 +885,7 @@ public class UIManager : TMonoSingleton<UIManager>
 
         }, (error) =>
         {
+            taskDone(false);
         });
     }
 

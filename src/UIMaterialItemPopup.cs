@@ -409,10 +409,9 @@ public class UIMaterialItemPopup : UIPopupBase
 		// Chapter 1 is always reachable. A later chapter needs stage 10 of the chapter before it
 		// cleared in play type 3, so chapter 4 needs chapter 3, stage 10.
 		bool beforeChapterClear = chapter == 1 || null != clearedDungeons.Find((DungeonClearInfo info) => info.chapter == chapter - 1 && info.stage == 10u);
-		// Stage 1 only needs the chapter test. A later stage needs some play type 3 clear with
-		// stage equal to stage - 1 in any chapter, and the chapter's open flag for today's UTC
-		// weekday must also be set.
-		bool beforeStageClear = beforeChapterClear && (stage == 1 || null != clearedDungeons.Find((DungeonClearInfo info) => info.stage == stage - 1));
+		// Stage 1 only needs the chapter test. A later stage needs a play type 3 clear of stage - 1
+		// in the same chapter, and the chapter's open flag for today's UTC weekday must also be set.
+		bool beforeStageClear = beforeChapterClear && (stage == 1 || null != clearedDungeons.Find((DungeonClearInfo info) => info.chapter == chapter && info.stage == stage - 1));
 		return beforeStageClear && chapterData.open[DateTime.UtcNow.DayOfWeek];
 	}
 
@@ -549,8 +548,8 @@ public class UIMaterialItemPopup : UIPopupBase
 		bool flag = false;
 		// The stage's chapter must match this week's easy chapter and be below 100, or match this
 		// week's hard chapter and have a clear recorded in the current week, either in the hard
-		// chapter or in the easy chapter when stage is 5.
-		flag = (result.easyChapter == chapter) ? (chapter < 100) : (chapter == result.hardChapter && null != clearedDungeons.Find((DungeonClearInfo info) => info.chapter == result.hardChapter || (info.chapter == result.easyChapter && stage == 5)));
+		// chapter or of stage 5 in the easy chapter.
+		flag = (result.easyChapter == chapter) ? (chapter < 100) : (chapter == result.hardChapter && null != clearedDungeons.Find((DungeonClearInfo info) => info.chapter == result.hardChapter || (info.chapter == result.easyChapter && info.stage == 5)));
 		bool result2 = false;
 		// With no clears this week, only stage 1 of the easy chapter counts as open. Otherwise the
 		// chapter test must pass and some clear this week must be at stage - 1 or above, so stage

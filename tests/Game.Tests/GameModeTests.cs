@@ -54,6 +54,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheAdventureGuildStillOpensWhenTheWeekDeckCannotBeEmptied()
+        {
+            StartAs("guest-hero");
+            UserManager.Instance.RequestBattleWeekData((error) => { }, false);
+            Run();
+            Server.Stop();
+
+            bool done = false;
+            UI.OpenAdventureGuild(() => done = true);
+            Run();
+
+            Assert.True(done);
+            Assert.False(UIIndicator.IsDisplayed);
+            Assert.Equal(new List<ulong> { 2001, 2002, 0, 0 }, UserManager.Instance.UserMonsterCardBag.GetDeck((int)DecK.kWeekDungeon));
+        }
+
+        [Fact]
         public void AWeekDeckChangedThisWeekStays()
         {
             StartAs("guest-hero");

@@ -33,6 +33,16 @@ namespace Game.Tests
             Assert.True(cleared);
             Assert.Equal(UIType.kLogin, UI.GetCurrentUI().GetUIType());
             Assert.False(tower.IsActive() || guild.IsActive());
+
+            IUI login = UI.GetCurrentUI();
+            UI.Open(UIType.kCraftItem, 5, true);
+            UI.Open(UIType.kTower);
+            UI.Close(UIType.kTower);
+            Assert.True(login.IsActive() && craft.IsActive());
+
+            UI.Close(UIType.kCraftItem);
+            UI.Close(UIType.kLogin);
+            Assert.Null(UI.GetCurrentUI());
         }
 
         [Fact]
