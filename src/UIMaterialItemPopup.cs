@@ -197,15 +197,15 @@ public class UIMaterialItemPopup : UIPopupBase
 	private void searchCraftData(int dataId, out List<GainData> gainData)
 	{
 		gainData = new List<GainData>();
-		string @string = TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("craftview_title");
+		string title = TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("craftview_title");
 		Dictionary<int, CraftData> craftDataDict = TMonoSingleton<LogicDataManager>.Instance.CraftDataStorage.CraftDataDict;
-		foreach (KeyValuePair<int, CraftData> item in craftDataDict)
+		foreach (KeyValuePair<int, CraftData> recipe in craftDataDict)
 		{
 			// Each recipe that makes this item adds its own entry, and all of them open the same
 			// craft view for this item id.
-			if (item.Value.result_value == dataId)
+			if (recipe.Value.result_value == dataId)
 			{
-				gainData.Add(generateGainData(@string, delegate
+				gainData.Add(generateGainData(title, delegate
 				{
 					TMonoSingleton<UIManager>.Instance.Open(UIType.kCraftItem, dataId, true);
 					CancelButtonClicked();
@@ -232,8 +232,8 @@ public class UIMaterialItemPopup : UIPopupBase
 	private void searchBlackMarketData(int dataId, out List<GainData> gainData)
 	{
 		gainData = new List<GainData>();
-		string @string = TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("static_materialpopupblackmarket");
-		gainData.Add(generateGainData(@string, delegate
+		string title = TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("static_materialpopupblackmarket");
+		gainData.Add(generateGainData(title, delegate
 		{
 			StoreInfo storeInfoData = TMonoSingleton<StoreManager>.Instance.GetStoreInfoData(StoreType.kBlackMarket, StoreManager.StoreIDType.BlackMarket);
 			if (storeInfoData == null)
@@ -283,8 +283,8 @@ public class UIMaterialItemPopup : UIPopupBase
 	private void searchFriendMarketData(int dataId, out List<GainData> gainData)
 	{
 		gainData = new List<GainData>();
-		string @string = TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("static_materialpopupfriendmarket");
-		gainData.Add(generateGainData(@string, delegate
+		string title = TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("static_materialpopupfriendmarket");
+		gainData.Add(generateGainData(title, delegate
 		{
 			// The second argument picks the tab of the shared black market view: 0 is the black
 			// market, 1 the friend market and 2 the guild market.
@@ -296,8 +296,8 @@ public class UIMaterialItemPopup : UIPopupBase
 	private void searchGuildMarketData(int dataId, out List<GainData> gainData)
 	{
 		gainData = new List<GainData>();
-		string @string = TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("static_materialpopupguildmarket");
-		gainData.Add(generateGainData(@string, delegate
+		string title = TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("static_materialpopupguildmarket");
+		gainData.Add(generateGainData(title, delegate
 		{
 			TMonoSingleton<UIManager>.Instance.Open(UIType.kBlackMarket, 2, false);
 			CancelButtonClicked();
@@ -314,46 +314,46 @@ public class UIMaterialItemPopup : UIPopupBase
 	{
 		gainData = new List<GainData>();
 		Dictionary<int, BattleEpisodeData> battleEpisodeDataDict = TMonoSingleton<LogicDataManager>.Instance.BattleStoryDataStorage.BattleEpisodeDataDict;
-		foreach (KeyValuePair<int, BattleEpisodeData> item in battleEpisodeDataDict)
+		foreach (KeyValuePair<int, BattleEpisodeData> episodeEntry in battleEpisodeDataDict)
 		{
-			Dictionary<int, BattleStoryData> chapterList = item.Value.chapterList;
-			foreach (KeyValuePair<int, BattleStoryData> item2 in chapterList)
+			Dictionary<int, BattleStoryData> chapterList = episodeEntry.Value.chapterList;
+			foreach (KeyValuePair<int, BattleStoryData> chapterEntry in chapterList)
 			{
 				// Chapter key 1001 is skipped, so its stages never show up as a source.
-				if (item2.Key == 1001)
+				if (chapterEntry.Key == 1001)
 				{
 					continue;
 				}
-				foreach (KeyValuePair<int, StageData> item3 in item2.Value.stageList)
+				foreach (KeyValuePair<int, StageData> stageEntry in chapterEntry.Value.stageList)
 				{
 					// A stage that lists the item more than once adds one entry per match, so the
 					// same stage can appear twice.
-					for (int i = 0; i < item3.Value.view_rewardList.Count; i++)
+					for (int i = 0; i < stageEntry.Value.view_rewardList.Count; i++)
 					{
-						if (item3.Value.view_rewardList[i] != dataId)
+						if (stageEntry.Value.view_rewardList[i] != dataId)
 						{
 							continue;
 						}
 						// The chapter key is split by digits. For 1203 the level string is
 						// static_storydungeonlevel_3 (1203 % 1000 / 100 + 1) and the shown chapter
 						// number is 3 (1203 % 100).
-						string title = string.Format("{0}\n({1}) {2} - {3}", TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(item.Value.episode_name), TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(string.Format("static_storydungeonlevel_{0}", item2.Key % 1000 / 100 + 1)), item2.Key % 100, item3.Key);
+						string title = string.Format("{0}\n({1}) {2} - {3}", TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(episodeEntry.Value.episode_name), TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(string.Format("static_storydungeonlevel_{0}", chapterEntry.Key % 1000 / 100 + 1)), chapterEntry.Key % 100, stageEntry.Key);
 						// The open state is worked out when the list is built, not when the button
 						// is pressed, so an entry can be out of date if the popup stays open.
-						bool openedDungeon = TMonoSingleton<DungeonManager>.Instance.CheckAllowJoinStoryDungeon(item.Key, item2.Key, item3.Key);
-						int chapter = item2.Key;
-						int stage = item3.Key;
+						bool openedDungeon = TMonoSingleton<DungeonManager>.Instance.CheckAllowJoinStoryDungeon(episodeEntry.Key, chapterEntry.Key, stageEntry.Key);
+						int chapter = chapterEntry.Key;
+						int stage = stageEntry.Key;
 						gainData.Add(generateGainData(title, delegate
 						{
 							if (openedDungeon)
 							{
-								UITower uITower = TMonoSingleton<UIManager>.Instance.Open(UIType.kTower, 1, false) as UITower;
+								UITower tower = TMonoSingleton<UIManager>.Instance.Open(UIType.kTower, 1, false) as UITower;
 								// The tower view takes the chapter as two parts: chapter % 100 for
 								// the chapter and chapter / 100 for the level tab, so 1203 gives
 								// chapter 3 on tab 12.
-								uITower.SetChapterDataId(chapter % 100);
-								uITower.LevelTypeButtonChanged(chapter / 100);
-								uITower.Selected(stage);
+								tower.SetChapterDataId(chapter % 100);
+								tower.LevelTypeButtonChanged(chapter / 100);
+								tower.Selected(stage);
 								CancelButtonClicked();
 							}
 							else
@@ -371,25 +371,25 @@ public class UIMaterialItemPopup : UIPopupBase
 	{
 		gainData = new List<GainData>();
 		Dictionary<int, BattleDayOfWeekData> battleDayOfWeekDataDict = TMonoSingleton<LogicDataManager>.Instance.BattleDayOfWeekDataStorage.BattleDayOfWeekDataDict;
-		foreach (KeyValuePair<int, BattleDayOfWeekData> item in battleDayOfWeekDataDict)
+		foreach (KeyValuePair<int, BattleDayOfWeekData> chapterEntry in battleDayOfWeekDataDict)
 		{
-			foreach (KeyValuePair<int, DayOfWeekStageData> item2 in item.Value.stageList)
+			foreach (KeyValuePair<int, DayOfWeekStageData> stageEntry in chapterEntry.Value.stageList)
 			{
-				for (int i = 0; i < item2.Value.view_rewardList.Count; i++)
+				for (int i = 0; i < stageEntry.Value.view_rewardList.Count; i++)
 				{
-					if (item2.Value.view_rewardList[i] != dataId)
+					if (stageEntry.Value.view_rewardList[i] != dataId)
 					{
 						continue;
 					}
-					string title = $"{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("title_dayofweekdungeon")} [{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(item2.Value.stage_name)}]";
-					bool openedDungeon = isOpenedDayOfWeekDungeon(item.Key, item.Value, item2.Key, item2.Value);
-					int stage = item2.Key;
+					string title = $"{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("title_dayofweekdungeon")} [{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(stageEntry.Value.stage_name)}]";
+					bool openedDungeon = isOpenedDayOfWeekDungeon(chapterEntry.Key, chapterEntry.Value, stageEntry.Key, stageEntry.Value);
+					int stage = stageEntry.Key;
 					gainData.Add(generateGainData(title, delegate
 					{
 						if (openedDungeon)
 						{
-							UIDayOfWeekDungeonView uIDayOfWeekDungeonView = TMonoSingleton<UIManager>.Instance.OpenDayOfWeekView();
-							uIDayOfWeekDungeonView.Selected(stage);
+							UIDayOfWeekDungeonView dayOfWeekView = TMonoSingleton<UIManager>.Instance.OpenDayOfWeekView();
+							dayOfWeekView.Selected(stage);
 							CancelButtonClicked();
 						}
 						else
@@ -404,12 +404,11 @@ public class UIMaterialItemPopup : UIPopupBase
 
 	private bool isOpenedDayOfWeekDungeon(int chapter, BattleDayOfWeekData chapterData, int stage, DayOfWeekStageData stageData)
 	{
-		int playTypeIndex = 3;
-		List<DungeonClearInfo> clearedDungeons = TMonoSingleton<DungeonManager>.Instance.DungeonClearInfos.FindAll((DungeonClearInfo clearInfo) => clearInfo.playType == playTypeIndex);
+		List<DungeonClearInfo> clearedDungeons = TMonoSingleton<DungeonManager>.Instance.DungeonClearInfos.FindAll((DungeonClearInfo clearInfo) => clearInfo.playType == (int)PlayType.kDayOfWeek);
 		// Chapter 1 is always reachable. A later chapter needs stage 10 of the chapter before it
-		// cleared in play type 3, so chapter 4 needs chapter 3, stage 10.
+		// cleared in the day-of-week play type, so chapter 4 needs chapter 3, stage 10.
 		bool beforeChapterClear = chapter == 1 || null != clearedDungeons.Find((DungeonClearInfo info) => info.chapter == chapter - 1 && info.stage == 10u);
-		// Stage 1 only needs the chapter test. A later stage needs a play type 3 clear of stage - 1
+		// Stage 1 only needs the chapter test. A later stage needs a day-of-week clear of stage - 1
 		// in the same chapter, and the chapter's open flag for today's UTC weekday must also be set.
 		bool beforeStageClear = beforeChapterClear && (stage == 1 || null != clearedDungeons.Find((DungeonClearInfo info) => info.chapter == chapter && info.stage == stage - 1));
 		return beforeStageClear && chapterData.open[DateTime.UtcNow.DayOfWeek];
@@ -419,24 +418,24 @@ public class UIMaterialItemPopup : UIPopupBase
 	{
 		gainData = new List<GainData>();
 		Dictionary<int, BattleGuildRaidData> battleGuildRaidDataDict = TMonoSingleton<LogicDataManager>.Instance.BattleGuildRaidDataStorage.BattleGuildRaidDataDict;
-		foreach (KeyValuePair<int, BattleGuildRaidData> item in battleGuildRaidDataDict)
+		foreach (KeyValuePair<int, BattleGuildRaidData> chapterEntry in battleGuildRaidDataDict)
 		{
-			foreach (KeyValuePair<int, BattleGuildRaidStageData> item2 in item.Value.stageList)
+			foreach (KeyValuePair<int, BattleGuildRaidStageData> stageEntry in chapterEntry.Value.stageList)
 			{
-				for (int i = 0; i < item2.Value.view_rewardList.Count; i++)
+				for (int i = 0; i < stageEntry.Value.view_rewardList.Count; i++)
 				{
-					if (item2.Value.view_rewardList[i] != dataId)
+					if (stageEntry.Value.view_rewardList[i] != dataId)
 					{
 						continue;
 					}
-					string title = $"{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("guildview_tab4")} [{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(item2.Value.stage_name)}]";
-					bool openedDungeon = isOpenedGuildRaidDungeon(item.Key, item.Value, item2.Key, item2.Value);
+					string title = $"{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("guildview_tab4")} [{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(stageEntry.Value.stage_name)}]";
+					bool openedDungeon = isOpenedGuildRaidDungeon(chapterEntry.Key, chapterEntry.Value, stageEntry.Key, stageEntry.Value);
 					gainData.Add(generateGainData(title, delegate
 					{
 						if (openedDungeon)
 						{
-							UIGuild uIGuild = TMonoSingleton<UIManager>.Instance.Open(UIType.kGuild, 0, false) as UIGuild;
-							uIGuild.GetMainView().Tab(4);
+							UIGuild guild = TMonoSingleton<UIManager>.Instance.Open(UIType.kGuild, 0, false) as UIGuild;
+							guild.GetMainView().Tab(4);
 							CancelButtonClicked();
 						}
 						else
@@ -454,8 +453,7 @@ public class UIMaterialItemPopup : UIPopupBase
 		GuildRaidInfo myGuildRaidInfo = TMonoSingleton<SocialManager>.Instance.MyGuildRaidInfo;
 		// Only the chapter and stage the guild is on right now count as open; every other guild
 		// raid stage shows as closed.
-		bool result = (long)chapter == (long)((ulong)myGuildRaidInfo.chapter) && (long)stage == (long)((ulong)myGuildRaidInfo.stage);
-		return result;
+		return chapter == myGuildRaidInfo.chapter && stage == myGuildRaidInfo.stage;
 	}
 
 	private IEnumerator checkFieldRaidDataReceived()
@@ -485,18 +483,18 @@ public class UIMaterialItemPopup : UIPopupBase
 	{
 		gainData = new List<GainData>();
 		Dictionary<int, BattleFieldRaidData> battleFieldRaidDataDict = TMonoSingleton<LogicDataManager>.Instance.BattleFieldRaidDataStorage.BattleFieldRaidDataDict;
-		foreach (KeyValuePair<int, BattleFieldRaidData> item in battleFieldRaidDataDict)
+		foreach (KeyValuePair<int, BattleFieldRaidData> chapterEntry in battleFieldRaidDataDict)
 		{
-			foreach (KeyValuePair<int, FieldRaidStageData> item2 in item.Value.stageList)
+			foreach (KeyValuePair<int, FieldRaidStageData> stageEntry in chapterEntry.Value.stageList)
 			{
-				for (int i = 0; i < item2.Value.view_rewardList.Count; i++)
+				for (int i = 0; i < stageEntry.Value.view_rewardList.Count; i++)
 				{
-					if (item2.Value.view_rewardList[i] != dataId)
+					if (stageEntry.Value.view_rewardList[i] != dataId)
 					{
 						continue;
 					}
-					string title = $"{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("title_fieldraid")} [{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(item2.Value.stage_name)}]";
-					bool openedDungeon = isOpenedFieldRaidDungeon(item.Key, item.Value, item2.Key, item2.Value);
+					string title = $"{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("title_fieldraid")} [{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(stageEntry.Value.stage_name)}]";
+					bool openedDungeon = isOpenedFieldRaidDungeon(chapterEntry.Key, chapterEntry.Value, stageEntry.Key, stageEntry.Value);
 					gainData.Add(generateGainData(title, delegate
 					{
 						if (openedDungeon)
@@ -523,13 +521,13 @@ public class UIMaterialItemPopup : UIPopupBase
 		{
 			// A raid is open when one of the received infos has this chapter as its raidId and the
 			// current UTC time is inside [start, end). The start is included and the end is not.
-			if ((long)chapter == (long)((ulong)TMonoSingleton<UserManager>.Instance.BattleFieldRaidInfos[i].raidId))
+			if (chapter == TMonoSingleton<UserManager>.Instance.BattleFieldRaidInfos[i].raidId)
 			{
-				DateTime timeFromTimestamp = TimeUtility.GetTimeFromTimestamp(TMonoSingleton<UserManager>.Instance.BattleFieldRaidInfos[i].startTimestamp);
-				DateTime timeFromTimestamp2 = TimeUtility.GetTimeFromTimestamp(TMonoSingleton<UserManager>.Instance.BattleFieldRaidInfos[i].endTimestamp);
+				DateTime startTime = TimeUtility.GetTimeFromTimestamp(TMonoSingleton<UserManager>.Instance.BattleFieldRaidInfos[i].startTimestamp);
+				DateTime endTime = TimeUtility.GetTimeFromTimestamp(TMonoSingleton<UserManager>.Instance.BattleFieldRaidInfos[i].endTimestamp);
 				// If more than one info has the same raidId, any one whose window holds now is
 				// enough.
-				if (DateTime.UtcNow >= timeFromTimestamp && DateTime.UtcNow < timeFromTimestamp2)
+				if (DateTime.UtcNow >= startTime && DateTime.UtcNow < endTime)
 				{
 					return true;
 				}
@@ -540,22 +538,18 @@ public class UIMaterialItemPopup : UIPopupBase
 
 	private bool isOpenedBattleWeekDungeon(int chapter, int stage)
 	{
-		int playType = 5;
 		BattleWeekDataResult result = TMonoSingleton<UserManager>.Instance.BattleWeekDataResult;
-		// Only clears of play type 5 whose index equals the current week's id count, so clears
-		// from earlier weeks never open a stage.
-		List<DungeonClearInfo> clearedDungeons = TMonoSingleton<DungeonManager>.Instance.DungeonClearInfos.FindAll((DungeonClearInfo clearInfo) => clearInfo.playType == playType && result.weekId == clearInfo.index);
-		bool flag = false;
+		// Only clears of the week play type whose index equals the current week's id count, so
+		// clears from earlier weeks never open a stage.
+		List<DungeonClearInfo> clearedDungeons = TMonoSingleton<DungeonManager>.Instance.DungeonClearInfos.FindAll((DungeonClearInfo clearInfo) => clearInfo.playType == (int)PlayType.kWeek && result.weekId == clearInfo.index);
 		// The stage's chapter must match this week's easy chapter and be below 100, or match this
 		// week's hard chapter and have a clear recorded in the current week, either in the hard
 		// chapter or of stage 5 in the easy chapter.
-		flag = (result.easyChapter == chapter) ? (chapter < 100) : (chapter == result.hardChapter && null != clearedDungeons.Find((DungeonClearInfo info) => info.chapter == result.hardChapter || (info.chapter == result.easyChapter && info.stage == 5)));
-		bool result2 = false;
+		bool chapterOpened = (result.easyChapter == chapter) ? (chapter < 100) : (chapter == result.hardChapter && null != clearedDungeons.Find((DungeonClearInfo info) => info.chapter == result.hardChapter || (info.chapter == result.easyChapter && info.stage == 5)));
 		// With no clears this week, only stage 1 of the easy chapter counts as open. Otherwise the
 		// chapter test must pass and some clear this week must be at stage - 1 or above, so stage
 		// 3 needs a clear of stage 2 or later.
-		result2 = ((clearedDungeons.Count == 0 && result.easyChapter == chapter) ? (stage == 1) : (flag && null != clearedDungeons.Find((DungeonClearInfo info) => stage - 1 <= info.stage)));
-		return result2;
+		return (clearedDungeons.Count == 0 && result.easyChapter == chapter) ? (stage == 1) : (chapterOpened && null != clearedDungeons.Find((DungeonClearInfo info) => stage - 1 <= info.stage));
 	}
 
 	private IEnumerator checkWeekDataReceived()
@@ -581,20 +575,20 @@ public class UIMaterialItemPopup : UIPopupBase
 	{
 		gainData = new List<GainData>();
 		Dictionary<int, BattleWeekData> battleWeekDataDict = TMonoSingleton<LogicDataManager>.Instance.BattleWeekDataStorage.BattleWeekDataDict;
-		foreach (KeyValuePair<int, BattleWeekData> item in battleWeekDataDict)
+		foreach (KeyValuePair<int, BattleWeekData> chapterEntry in battleWeekDataDict)
 		{
-			foreach (KeyValuePair<int, BattleWeekStageData> item2 in item.Value.stageList)
+			foreach (KeyValuePair<int, BattleWeekStageData> stageEntry in chapterEntry.Value.stageList)
 			{
-				for (int i = 0; i < item2.Value.view_rewardList.Count; i++)
+				for (int i = 0; i < stageEntry.Value.view_rewardList.Count; i++)
 				{
-					if (item2.Value.view_rewardList[i] != dataId)
+					if (stageEntry.Value.view_rewardList[i] != dataId)
 					{
 						continue;
 					}
-					string title = $"{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("static_battleweektitle")} [{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(item2.Value.stage_name)}]";
-					bool isOpen = isOpenedBattleWeekDungeon(item.Key, item2.Key);
-					int chapter = item.Key;
-					int stage = item2.Key;
+					string title = $"{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("static_battleweektitle")} [{TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(stageEntry.Value.stage_name)}]";
+					bool isOpen = isOpenedBattleWeekDungeon(chapterEntry.Key, stageEntry.Key);
+					int chapter = chapterEntry.Key;
+					int stage = stageEntry.Key;
 					gainData.Add(generateGainData(title, delegate
 					{
 						if (isOpen)
@@ -602,12 +596,12 @@ public class UIMaterialItemPopup : UIPopupBase
 							TMonoSingleton<UIManager>.Instance.OpenAdventureGuild(delegate
 							{
 								(TMonoSingleton<UIManager>.Instance.GetUI(UIType.kAdventureGuild) as UIAdventureGuild).OnClickMainViewWeekDungeonButton();
-								UIWeekDungeon uIWeekDungeon = TMonoSingleton<UIManager>.Instance.GetUI(UIType.kWeekDungeon) as UIWeekDungeon;
+								UIWeekDungeon weekDungeon = TMonoSingleton<UIManager>.Instance.GetUI(UIType.kWeekDungeon) as UIWeekDungeon;
 								// Chapters below 100 open tab 0 and all other chapters open tab 1,
 								// which matches the chapter < 100 test in
 								// isOpenedBattleWeekDungeon.
-								uIWeekDungeon.TabSelect((chapter < 100) ? 0 : 1);
-								uIWeekDungeon.OnClickWeekDungeonMainViewJoinButton(stage);
+								weekDungeon.TabSelect((chapter < 100) ? 0 : 1);
+								weekDungeon.OnClickWeekDungeonMainViewJoinButton(stage);
 							});
 							CancelButtonClicked();
 						}
