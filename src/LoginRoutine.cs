@@ -204,7 +204,7 @@ public class LoginRoutine : MonoBehaviour
                 if (TMonoSingleton<SocialManager>.Instance.MyGuildInfo != null)
                 {
                     // 내 길드 멤버를 가져온다.
-                    TMonoSingleton<SocialManager>.Instance.RequestGuildMemberData(TMonoSingleton<SocialManager>.Instance.MyGuildInfo.guildId, (errorg) =>
+                    TMonoSingleton<SocialManager>.Instance.RequestGuildMemberData(TMonoSingleton<SocialManager>.Instance.MyGuildInfo.guildId, (memberError) =>
                     {
                         // The member request's error is ignored; the chain carries on either way.
                         TMonoSingleton<UIManager>.Instance.SetTestLoadingTime("Login", "RequestGuildMemberData : ", (float)(DateTime.UtcNow - this.time).TotalSeconds);

@@ -194,7 +194,7 @@ public class UIManager : TMonoSingleton<UIManager>
 
         CurrentChatChanelIndex = 1;
 
-        ChatChanelHierarchy[1] = string.Format("gacha");
+        ChatChanelHierarchy[1] = "gacha";
 
         Instance.FireBaseChatting.registerListening(ChatChanelHierarchy);
 
@@ -757,10 +757,10 @@ public class UIManager : TMonoSingleton<UIManager>
 
         if (!battleWeekInfoReceived)
         {
-            RequestBattleFieldRaidData((succeed2) =>
+            RequestBattleFieldRaidData((fieldRaidSucceed) =>
             {
                 battleFieldRaidInfoReceived = true;
-                RequestBattleWeekData((succeed3) =>
+                RequestBattleWeekData((battleWeekSucceed) =>
                 {
                     battleWeekInfoReceived = true;
 
@@ -815,26 +815,26 @@ public class UIManager : TMonoSingleton<UIManager>
 
     void RequestBattleInfiniteData(Action<bool> taskDone)
     {
-        UserManager.Instance.RequestBattleInfiniteData(new Action<string>((error) =>
+        UserManager.Instance.RequestBattleInfiniteData((error) =>
         {
             taskDone(string.IsNullOrEmpty(error));
-        }));
+        });
     }
 
     void RequestBattleFieldRaidData(Action<bool> taskDone)
     {
-        UserManager.Instance.RequestBattleFieldRaidData(new Action<string>((error) =>
+        UserManager.Instance.RequestBattleFieldRaidData((error) =>
         {
             taskDone(string.IsNullOrEmpty(error));
-        }), true);
+        }, true);
     }
 
     void RequestBattleWeekData(Action<bool> taskDone)
     {
-        UserManager.Instance.RequestBattleWeekData(new Action<string>((error) =>
+        UserManager.Instance.RequestBattleWeekData((error) =>
         {
             taskDone(string.IsNullOrEmpty(error));
-        }), true);
+        }, true);
     }
 
     /// <summary>
@@ -846,16 +846,16 @@ public class UIManager : TMonoSingleton<UIManager>
     {
         UIIndicator.Display(true, true);
 
-        bool isUn1 = false;
-        if (!isUn1)
+        bool unequipped = false;
+        if (!unequipped)
         {
-            unequiprequst((int)DecK.kWeekDungeon, (succed) =>
+            unequiprequst((int)DecK.kWeekDungeon, (succeed) =>
             {
-                isUn1 = true;
+                unequipped = true;
             });
         }
 
-        while (!isUn1)
+        while (!unequipped)
         {
             yield return null;
         }
@@ -958,10 +958,9 @@ public class UIManager : TMonoSingleton<UIManager>
         var screen = GetUI(UIType.kFieldRaid) as UIFieldRaidView;
 
         BattleFieldRaidData data = LogicDataManager.Instance.BattleFieldRaidDataStorage.BattleFieldRaidDataDict[(int)info.raidId];
-        int playType = (int)PlayType.kFieldRaid;
         List<DungeonClearInfo> clearInfos = DungeonManager.Instance.DungeonClearInfos.FindAll((DungeonClearInfo clearInfo) =>
         {
-            return ((int)clearInfo.playType == playType && clearInfo.index == info.scheduleId);
+            return (clearInfo.playType == (int)PlayType.kFieldRaid && clearInfo.index == info.scheduleId);
         });
 
         // Clear count is taken only from info.isClear, so it is 0 or 1; clearInfos is not used for
@@ -1021,7 +1020,7 @@ public class UIManager : TMonoSingleton<UIManager>
 
     private void openPvPMainView()
     {
-        var screen = UIManager.Instance.GetUI(UIType.kPvPMain) as UIPvPMain;
+        GetUI(UIType.kPvPMain);
 
         RankingManager.Instance.RequestPvPRanking(
             new List<ulong>() { UserManager.Instance.UserProperty.uid }, (error) =>
