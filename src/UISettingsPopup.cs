@@ -859,9 +859,9 @@ public class UISettingsPopup : UIPopupBase
             return;
         }
 
-        this.requestRegisterCoupon(couponValue, new System.Action(() =>
+        this.requestRegisterCoupon(couponValue, () =>
         {
-        }));
+        });
     }
 
     bool isValidCouponString(string text)
